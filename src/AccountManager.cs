@@ -37,25 +37,26 @@ namespace zennoMex
             try
             {
                 m_user_list.Clear( );
-                FileStream fs = new FileStream( file, FileMode.Open, FileAccess.Read );
-
-                BinaryReader br = new BinaryReader( fs );
-                int count = br.ReadInt32( );
-                for (int i = 0; i < count; i++)
+                using (FileStream fs = new FileStream( file, FileMode.Open, FileAccess.Read ))
                 {
-                    string name = DecodeString( br.ReadString( ) );
-                    string pass = DecodeString( br.ReadString( ) );
-                    AccountType type;
-                    Enum.TryParse( DecodeString( br.ReadString( ) ), true, out type );
+                    BinaryReader br = new BinaryReader( fs );
+                    int count = br.ReadInt32( );
+                    for (int i = 0; i < count; i++)
+                    {
+                        string name = DecodeString( br.ReadString( ) );
+                        string pass = DecodeString( br.ReadString( ) );
+                        AccountType type;
+                        Enum.TryParse( DecodeString( br.ReadString( ) ), true, out type );
 
-                    var item = new AccountItem( name, pass, type );
-                    m_user_list.Add( item );
+                        var item = new AccountItem( name, pass, type );
+                        m_user_list.Add( item );
+                    }
+
+                    br.Close( );
+                    fs.Close( );
+
+                    return true;
                 }
-
-                br.Close( );
-                fs.Close( );
-
-                return true;
             }
             catch
             {
