@@ -4,6 +4,7 @@ using System.Text;
 
 
 using System.IO;
+using System.Configuration;
 
 using System.Windows.Forms;
 
@@ -16,8 +17,8 @@ namespace zennoMex
         public AccountManager( )
         {
             m_now_user = new AccountItem( "Unknown", "", AccountType.Unknown );
-            m_super_user = new AccountItem( "admin", "password", AccountType.Super );
-            m_default_user = new AccountItem( "default", "password", AccountType.Engineer );
+            m_super_user = new AccountItem( "admin", ConfigurationManager.AppSettings["SuperUserPassword"], AccountType.Super );
+            m_default_user = new AccountItem( "default", ConfigurationManager.AppSettings["DefaultUserPassword"], AccountType.Engineer );
             m_unknown_user = new AccountItem( "unknown", "", AccountType.Unknown );
 
             m_now_user.Update( m_unknown_user );
@@ -68,20 +69,22 @@ namespace zennoMex
         {
             try
             {
-                FileStream fs = new FileStream( m_account_file, FileMode.Create );
-                BinaryWriter bw = new BinaryWriter( fs );
-
-                bw.Write( m_user_list.Count );
-                foreach (var item in m_user_list)
+                using (FileStream fs = new FileStream( m_account_file, FileMode.Create ))
                 {
-                    bw.Write( EncodeString( item.UserName ) );
-                    bw.Write( EncodeString( item.Password ) );
-                    bw.Write( EncodeString( item.Type.ToString( ) ) );
-                }
+                    BinaryWriter bw = new BinaryWriter( fs );
 
-                bw.Close( );
-                fs.Close( );
-                return true;
+                    bw.Write( m_user_list.Count );
+                    foreach (var item in m_user_list)
+                    {
+                        bw.Write( EncodeString( item.UserName ) );
+                        bw.Write( EncodeString( item.Password ) );
+                        bw.Write( EncodeString( item.Type.ToString( ) ) );
+                    }
+
+                    bw.Close( );
+                    fs.Close( );
+                    return true;
+                }
             }
             catch
             {

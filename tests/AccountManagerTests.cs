@@ -25,14 +25,18 @@ namespace zennoMex
         {
             m_manager.AddAccount( "ann", "secret", AccountType.Manager );
 
-            Assert.True( m_manager.Login( "admin", "password" ) );
+            Assert.False( m_manager.Login( "admin", "password" ) );
+            Assert.False( m_manager.Login( "default", "password" ) );
+            Assert.Equal( 0, m_changes );
+
+            Assert.True( m_manager.Login( "admin", "super-secret" ) );
             Assert.Equal( AccountType.Super, m_manager.NowUser.Type );
             Assert.Equal( 1, m_changes );
 
-            Assert.True( m_manager.Login( "admin", "password" ) );
+            Assert.True( m_manager.Login( "admin", "super-secret" ) );
             Assert.Equal( 1, m_changes );
 
-            Assert.True( m_manager.Login( "default", "password" ) );
+            Assert.True( m_manager.Login( "default", "engineer-secret" ) );
             Assert.Equal( AccountType.Engineer, m_manager.NowUser.Type );
             Assert.True( m_manager.Login( "ann", "secret" ) );
             Assert.True( m_manager.NowUser.IsSameAs( "ann", "secret", AccountType.Manager ) );
@@ -68,7 +72,7 @@ namespace zennoMex
             Assert.True( m_manager.Exists( "ann" ) );
             Assert.False( m_manager.Exists( "bob" ) );
             Assert.Equal( AccountType.Super, m_manager.GetItem( "admin" ).Type );
-            Assert.Equal( AccountType.Engineer, m_manager.GetItem( "default", "password" ).Type );
+            Assert.Equal( AccountType.Engineer, m_manager.GetItem( "default", "engineer-secret" ).Type );
             Assert.Equal( "secret", m_manager.GetItem( "ann" ).Password );
             Assert.NotNull( m_manager.GetItem( "ann", "secret" ) );
             Assert.Null( m_manager.GetItem( "ann", "wrong" ) );
