@@ -216,10 +216,8 @@ namespace zennoMex
         {
             try
             {
-                string base64_str;
                 byte[] bytes = Encoding.UTF8.GetBytes( str );
-                base64_str = Convert.ToBase64String( bytes );
-                return base64_str;
+                return Convert.ToBase64String( bytes );
             }
             catch
             {
@@ -232,8 +230,7 @@ namespace zennoMex
             try
             {
                 byte[] bytes = Convert.FromBase64String( str );
-                string actual_str = Encoding.UTF8.GetString( bytes );
-                return actual_str;
+                return Encoding.UTF8.GetString( bytes );
             }
             catch
             {
